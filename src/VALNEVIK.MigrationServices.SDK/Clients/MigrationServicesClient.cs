@@ -143,7 +143,7 @@ namespace VALNEVIK.MigrationServices.SDK.Clients
             }
 
             var uri = new Uri(uploadUrl);
-            var blobUrl = $"{uri.Scheme}://{uri.Host}{uri.LocalPath}";
+            var blobUrl = $"{uri.Scheme}://{uri.Authority}{uri.LocalPath}";
             if (string.IsNullOrEmpty(blobUrl))
             {
                 throw new ArgumentException("Internal error. The blob URL can not be null.");
