@@ -3,11 +3,12 @@
 # and stubs/MigrationService, the Migration Services API's stand-in, on port 5080, whose console lines show
 # here. Stops both afterwards and exits with the command's code.
 set -e
+export MSBUILDDISABLENODEREUSE=1 UseSharedCompilation=false
 here=$(cd "$(dirname "$0")" && pwd)
 [ -x "$here/node_modules/.bin/azurite-blob" ] || (cd "$here" && npm ci --no-audit --no-fund)
 dotnet build "$here/MigrationService" --nologo -v q
 storage=$(mktemp -d)
-"$here/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --location "$storage" --silent &
+"$here/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --location "$storage" --silent --disableTelemetry &
 azurite=$!
 Logging__LogLevel__Default=Warning dotnet "$here/MigrationService/bin/Debug/net10.0/MigrationService.dll" --urls http://127.0.0.1:5080 &
 service=$!
