@@ -3,7 +3,6 @@
 using System.Collections.Concurrent;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
-using VALNEVIK.MigrationServices.SDK.Enums;
 
 var migrations = new ConcurrentDictionary<Guid, Migration>();
 var container = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient().GetContainerReference("migrations");
@@ -57,21 +56,3 @@ app.MapPut("api/migrations/{id:guid}/status", (Guid id, StatusUpdate update) =>
 });
 
 app.Run();
-
-/// <summary>
-/// A migration request as the SDK's MigrationRequestModel sends it, and its last status.
-/// </summary>
-public class Migration
-{
-    public string SerialNumber { get; set; }
-    public string FromProduct { get; set; }
-    public string ToProduct { get; set; }
-    public string Region { get; set; }
-    public string CallingSystem { get; set; }
-    public UploadStatus Status { get; set; }
-}
-
-/// <summary>
-/// The SDK's UpdateStatusRequestModel.
-/// </summary>
-public record StatusUpdate(UploadStatus Status, string BlobName, string FileName);
