@@ -114,7 +114,7 @@ namespace VALNEVIK.MigrationServices.SDK.Clients
 
         private static CloudBlockBlob GetBlob(string blobUri, string sharedAccessSignature)
         {
-            if (string.IsNullOrWhiteSpace(blobUri) || blobUri == string.Empty)
+            if (string.IsNullOrWhiteSpace(blobUri))
             {
                 throw new ArgumentNullException("blobUri");
             }
@@ -124,17 +124,17 @@ namespace VALNEVIK.MigrationServices.SDK.Clients
             }
 
             var storageCredentials = new StorageCredentials(sharedAccessSignature);
-            var blobClient = new CloudBlockBlob(new Uri(blobUri), storageCredentials);
+            var blob = new CloudBlockBlob(new Uri(blobUri), storageCredentials);
 
-            blobClient.ServiceClient.DefaultRequestOptions.SingleBlobUploadThresholdInBytes = SingleBlobUploadThresholdInBytes;
-            blobClient.ServiceClient.DefaultRequestOptions.ServerTimeout = BlobRequestTimeout;
+            blob.ServiceClient.DefaultRequestOptions.SingleBlobUploadThresholdInBytes = SingleBlobUploadThresholdInBytes;
+            blob.ServiceClient.DefaultRequestOptions.ServerTimeout = BlobRequestTimeout;
 
             if (new Uri(blobUri).IsLoopback)
             {
-                blobClient.ServiceClient.DefaultRequestOptions.ParallelOperationThreadCount = 1;
+                blob.ServiceClient.DefaultRequestOptions.ParallelOperationThreadCount = 1;
             }
 
-            return blobClient;
+            return blob;
         }
     }
 }
